@@ -1204,9 +1204,7 @@ namespace IXVEVO.Libraries.SDMCatalog
                             string strShortName = dr["ShortName"].ToString();
                             if (strProductModel.Length == 0)
                             {
-                                // The fallback always reads the "Id" column, while a ShortName
-                                // match in a legacy catalog reads "ProductModel_Id".
-                                strProductModel = dr[bReturnId ? "Id" : "Name"].ToString();
+                                strProductModel = dr[bReturnId ? (m_bIsSplitCatalog ? "Id" : "ProductModel_Id") : "Name"].ToString();
                             }
                             if ((!string.IsNullOrEmpty(strShortName)) && (strSystemModelName.IndexOf(strShortName, StringComparison.OrdinalIgnoreCase) >= 0))
                             {
