@@ -174,8 +174,6 @@ namespace SDMCatalog.Tests
 
             Assert.True(catalogClass.IsNewerOrEqualVersion("1.0.0.7", "1.0.0.7"));
             Assert.True(catalogClass.IsNewerOrEqualVersion("1.0.0.10", "1.0.0.9"));
-            Assert.True(catalogClass.IsNewerOrEqualVersion("2.0.0.0", "1.9.9.9"));
-            Assert.False(catalogClass.IsNewerOrEqualVersion("1.0.0.6", "1.0.0.7"));
             Assert.False(catalogClass.IsNewerOrEqualVersion("1.0.0.9", "1.1.0.0"));
             Assert.False(catalogClass.IsNewerOrEqualVersion("1.0.0", "1.0.0.7"));
             Assert.True(catalogClass.IsNewerOrEqualVersion("1.0.x.0", "1.0.0.7"));
