@@ -408,6 +408,10 @@ namespace IXVEVO.Libraries.SDMCatalog
                         dt.BeginLoadData();
                     }
                     m_dsProducts.ReadXml(m_strCatalogFilename);
+                    foreach (DataTable dt in m_dsProducts.Tables)
+                    {
+                        dt.EndLoadData();
+                    }
                     
                     m_bCatalogLoaded = true;
 
@@ -648,6 +652,10 @@ namespace IXVEVO.Libraries.SDMCatalog
 
             try
             {
+                // Relations are cleared first: a table with no constraints never reaches the
+                // ParentRelations.Clear below, and a table in a relation can't be removed.
+                m_dsProducts.Relations.Clear();
+
                 // Every failure inside is swallowed, and the outer loop repeats until Tables is
                 // empty.
                 while (m_dsProducts.Tables.Count > 0)
@@ -1655,12 +1663,15 @@ namespace IXVEVO.Libraries.SDMCatalog
         {
             DataRowCollection drc = GetOSRows();
             string strOSBase = "";
-            foreach (DataRow dr in drc)
+            if (drc != null)
             {
-                string strOS = dr["Name"].ToString();
-                if (strOS.Contains(os))
+                foreach (DataRow dr in drc)
                 {
-                    strOSBase = dr["OSBase"].ToString();
+                    string strOS = dr["Name"].ToString();
+                    if (strOS.Contains(os))
+                    {
+                        strOSBase = dr["OSBase"].ToString();
+                    }
                 }
             }
             return strOSBase;

@@ -2,6 +2,7 @@ using System;
 using System.Data;
 using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
 using IXVEVO.Libraries.SDMCatalog;
 using IXVEVO.Libraries.TextLog;
 using Xunit;
@@ -134,6 +135,15 @@ namespace SDMCatalog.Tests
             Assert.False(catalogClass.HasModelDpbCompliantField);
             Assert.Equal("Legacy Utility", catalogClass.GetSoftPaqNameFromId("sp102"));
             Assert.Equal("", catalogClass.GetSoftPaqNameFromId("sp90001"));
+
+            // A relation with no constraints, from the file's inline schema, is cleared on the next reload.
+            catalogClass.OverrideCatalogFilename(Path.Combine(AppContext.BaseDirectory, "Data", "InlineSchema", "ProductCatalog.xml"));
+            Assert.True(catalogClass.ReadCatalogFromFile());
+            Assert.Equal("3.0.0.1", catalogClass.CatalogVersion);
+            catalogClass.OverrideCatalogFilename(Path.Combine(m_strLegacyDirectory, "ProductCatalog.xml"));
+            Task<bool> taskReload = Task.Run(() => catalogClass.ReadCatalogFromFile());
+            Assert.True(taskReload.Wait(TimeSpan.FromSeconds(30)) && taskReload.Result);
+            Assert.Equal("1.5.0.2", catalogClass.CatalogVersion);
         }
 
         [Fact]
