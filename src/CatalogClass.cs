@@ -1246,7 +1246,7 @@ namespace IXVEVO.Libraries.SDMCatalog
         {
             string strClassMethod = "GetProductFamilyFromProductModel()";
             int iRow, iRow2;
-            string strModelId, strProductFamily = "";
+            string strProductFamilyId, strProductFamily = "";
 
             try
             {
@@ -1255,10 +1255,10 @@ namespace IXVEVO.Libraries.SDMCatalog
                 iRow = dvProductModel.Find(strProductModelName);
                 if (iRow >= 0)
                 {
-                    strModelId = dvProductModel[iRow]["ProductFamily_Id"].ToString();
+                    strProductFamilyId = dvProductModel[iRow]["ProductFamily_Id"].ToString();
                     DataView dvProductFamily = new DataView(m_dsProducts.Tables["ProductFamily"], "", "ProductFamily_Id", DataViewRowState.CurrentRows);
 
-                    iRow2 = dvProductFamily.Find(strModelId);
+                    iRow2 = dvProductFamily.Find(strProductFamilyId);
                     if (iRow2 >= 0)
                     {
                         strProductFamily = dvProductFamily[iRow2][bReturnId ? "ProductFamily_Id" : "Name"].ToString();
@@ -1277,7 +1277,7 @@ namespace IXVEVO.Libraries.SDMCatalog
         {
             string strClassMethod = "GetProductLineFromProductFamily()";
             int iRow, iRow2;
-            string strModelId, strProductLine = "";
+            string strProductLineId, strProductLine = "";
 
             try
             {
@@ -1286,11 +1286,10 @@ namespace IXVEVO.Libraries.SDMCatalog
                 iRow = dvProductFamily.Find(strProductFamilyName);
                 if (iRow >= 0)
                 {
-                    // Despite its name, strModelId holds the product line id of the family.
-                    strModelId = dvProductFamily[iRow]["ProductLine_Id"].ToString();
+                    strProductLineId = dvProductFamily[iRow]["ProductLine_Id"].ToString();
                     DataView dvProductLine = new DataView(m_dsProducts.Tables["ProductLine"], "", "ProductLine_Id", DataViewRowState.CurrentRows);
 
-                    iRow2 = dvProductLine.Find(strModelId);
+                    iRow2 = dvProductLine.Find(strProductLineId);
                     if (iRow2 >= 0)
                     {
                         strProductLine = dvProductLine[iRow2][bReturnId ? "ProductLine_Id" : "Name"].ToString();
