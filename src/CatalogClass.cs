@@ -712,7 +712,7 @@ namespace IXVEVO.Libraries.SDMCatalog
         /// <summary>
         /// This function retrieves the name from the Softpaq table based on the Softpaq ID
         /// </summary>
-        /// <param name="strSPID">Softpaq ID</param>
+        /// <param name="strSoftPaqId">Softpaq ID</param>
         /// <returns>Name of the Softpaq</returns>
         public string GetSoftPaqNameFromId(string strSoftPaqId)
         {
@@ -746,7 +746,7 @@ namespace IXVEVO.Libraries.SDMCatalog
         /// <summary>
         /// This function retrieves the Softpaq download URL from the Softpaq table based on the Softpaq ID
         /// </summary>
-        /// <param name="strSPID">Softpaq ID</param>
+        /// <param name="strSoftPaqId">Softpaq ID</param>
         /// <returns>Download URL of the Softpaq</returns>
         public string GetSoftPaqUrlFromId(string strSoftPaqId)
         {
@@ -786,7 +786,7 @@ namespace IXVEVO.Libraries.SDMCatalog
         /// <summary>
         /// This function retrieves the Cva file download URL from the Softpaq table based on the Softpaq ID
         /// </summary>
-        /// <param name="strSPID">Softpaq ID</param>
+        /// <param name="strSoftPaqId">Softpaq ID</param>
         /// <returns>Cva file URL of the Softpaq</returns>
         public string GetSoftPaqCvaFileUrlFromId(string strSoftPaqId)
         {
@@ -827,7 +827,7 @@ namespace IXVEVO.Libraries.SDMCatalog
         /// <summary>
         /// This function retrieves the Release Notes download URL from the Softpaq table based on the Softpaq ID
         /// </summary>
-        /// <param name="strSPID">Softpaq ID</param>
+        /// <param name="strSoftPaqId">Softpaq ID</param>
         /// <returns>Release Notes URL of the Softpaq</returns>
         public string GetSoftPaqReleaseNotesUrlFromId(string strSoftPaqId)
         {
@@ -868,7 +868,7 @@ namespace IXVEVO.Libraries.SDMCatalog
         /// <summary>
         /// This function retrieves a bunch of outgoing parameters from the Softpaq table based on the Softpaq ID
         /// </summary>
-        /// <param name="strSPID">Softpaq ID</param>
+        /// <param name="strSoftPaqId">Softpaq ID</param>
         /// <param name="strName">Name</param>
         /// <param name="strVersion">Version</param>
         /// <param name="strPurpose">Purpose</param>
@@ -1190,7 +1190,7 @@ namespace IXVEVO.Libraries.SDMCatalog
         /// <summary>
         /// This function retrieves the product model from the xml based on the System ID
         /// </summary>
-        /// <param name="strSystemId">System ID</param>
+        /// <param name="strSystemID">System ID</param>
         /// <param name="strSystemModelName">System Model Name</param>
         /// <param name="bReturnId">Return ID (not name) - Old can't return ID</param>
         /// <returns>ProductModel</returns>
@@ -1400,7 +1400,7 @@ namespace IXVEVO.Libraries.SDMCatalog
         /// <summary>
         /// This function retrieves the corresponding OS ID from the XML file based on the specific OS Name
         /// </summary>
-        /// <param name="strOSName">OS Name</param>
+        /// <param name="strMSOSName">OS Name</param>
         /// <param name="strProductModelId">Product Model Id needed for split catalog</param>
         /// <returns>OS ID</returns>
         public string GetOSIdFromOSMSName(string strMSOSName, string strProductModelId)
