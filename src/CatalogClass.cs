@@ -1161,9 +1161,8 @@ namespace IXVEVO.Libraries.SDMCatalog
                 {
                     if (strFilename.IndexOf("/caps-softpaq/") < 0)
                     {
-                        string strLeft = strFilename;
-                        string strTrimmed = strLeft.Substring(0, strLeft.IndexOf("/softpaq/"));
-                        string strRight = strLeft.Substring(strLeft.IndexOf("/softpaq/"));
+                        string strTrimmed = strFilename.Substring(0, strFilename.IndexOf("/softpaq/"));
+                        string strRight = strFilename.Substring(strFilename.IndexOf("/softpaq/"));
                         strCalculatedFilename = strTrimmed + "/caps-softpaq" + strRight;
                         m_logClass.LogStatus(string.Format("FAILSAFE SoftPaq URL: [{0:s}]", strCalculatedFilename));
                     }
